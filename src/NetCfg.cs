@@ -40,6 +40,20 @@ namespace TelraNor
 		Guid ClassId { get; }
 	}
 
+	[ComImport]
+	[Guid("C08956A1-1CD3-11D1-B1C5-00805FC1270E")]
+	[InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+	public interface INetConnection
+	{
+	}
+
+	[ComImport]
+	[Guid("C08956B8-1CD3-11D1-B1C5-00805FC1270E")]
+	[InterfaceType(ComInterfaceType.InterfaceIsDual)]
+	public interface INetSharingEveryConnectionCollection
+	{
+	}
+
 	public enum NETCON_STATUS
     {
         NCS_DISCONNECTED,
