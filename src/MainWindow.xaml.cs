@@ -31,7 +31,7 @@ namespace TelraNor
                     };
 
                     homeWindow.Show();
-                    this.Close(); 
+                    Dispatcher.BeginInvoke(new Action(Close)); // закрываем после Show, который вызовет создавший окно код
                 }
             }
         }
