@@ -49,7 +49,8 @@ namespace TelraNor
                     UseShellExecute = false,
                     CreateNoWindow = true
                 };
-                Process.Start(setAddressInfo)?.WaitForExit();
+                using Process setAddress = Process.Start(setAddressInfo);
+                setAddress.WaitForExit();
 
                 // Перезапускаем службу общего доступа к подключению к Интернету (ICS)
                 ProcessStartInfo restartServiceInfo = new ProcessStartInfo
@@ -59,7 +60,21 @@ namespace TelraNor
                     UseShellExecute = false,
                     CreateNoWindow = true
                 };
-                Process.Start(restartServiceInfo)?.WaitForExit();
+                using Process restartService = Process.Start(restartServiceInfo);
+                restartService.WaitForExit();
+                if (restartService.ExitCode != 0)
+                    throw new Exception($"Не удалось перезапустить службу SharedAccess (код {restartService.ExitCode})!");
+
+                // Включаем общий доступ: TAP-адаптер раздаёт подключение, точка доступа его получает
+                var sharingManager = (INetSharingManager)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.HNetShare", true));
+                foreach (INetConnection connection in sharingManager.EnumEveryConnection)
+                {
+                    string name = sharingManager.NetConnectionProps(connection).Name;
+                    if (name == tapAdapterName)
+                        sharingManager.INetSharingConfigurationForINetConnection(connection).EnableSharing(tagSHARINGCONNECTIONTYPE.ICSSHARINGTYPE_PUBLIC);
+                    else if (name == wifiHotspotName)
+                        sharingManager.INetSharingConfigurationForINetConnection(connection).EnableSharing(tagSHARINGCONNECTIONTYPE.ICSSHARINGTYPE_PRIVATE);
+                }
 
                 MessageBox.Show($"ICS успешно настроен: {tapAdapterName} → {wifiHotspotName}",
                                 "DorleZa",

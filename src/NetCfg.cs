@@ -11,9 +11,9 @@ namespace TelraNor
 		bool SharingInstalled { get; }
 		INetSharingEveryConnectionCollection EnumPublicConnections(tagSHARINGCONNECTIONTYPE Flags);
 		INetSharingEveryConnectionCollection EnumPrivateConnections(tagSHARINGCONNECTIONTYPE Flags);
+		INetSharingConfiguration INetSharingConfigurationForINetConnection(INetConnection pNetConnection);
 		INetSharingEveryConnectionCollection EnumEveryConnection { get; }
 		INetConnectionProps NetConnectionProps(INetConnection pNetConnection);
-		INetSharingConfiguration INetSharingConfigurationForINetConnection(INetConnection pNetConnection);
 	}
 
 	[ComImport]
@@ -52,6 +52,8 @@ namespace TelraNor
 	[InterfaceType(ComInterfaceType.InterfaceIsDual)]
 	public interface INetSharingEveryConnectionCollection
 	{
+		[DispId(-4)]
+		System.Collections.IEnumerator GetEnumerator();
 	}
 
 	public enum NETCON_STATUS
