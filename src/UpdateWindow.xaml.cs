@@ -79,7 +79,7 @@ namespace TelraNor
                 }
 
                 StatusText.Text = "Готово. Установка...";
-                await Task.Delay(1000);
+                await Task.Delay(1000, _cts.Token);
 
                 var processInfo = new ProcessStartInfo
                 {
