@@ -50,7 +50,7 @@ namespace TelraNor
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             if (values.Length != 3 || !(values[0] is double current) || !(values[1] is double max) || !(values[2] is double width) || max <= 0)
-                return 0; // Если что-то не так с данными, возвращаем 0
+                return 0.0; // Если что-то не так с данными, возвращаем 0
 
             // Вычисляем процент заполнения
             double percent = current / max;
