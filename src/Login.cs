@@ -42,7 +42,7 @@ namespace TelraNor
                 if (!string.IsNullOrWhiteSpace(savedUsername))
                 {
                     new HomeView(savedUsername).Show();
-                    this.Close();
+                    Dispatcher.BeginInvoke(new Action(Close)); // закрываем после Show, который вызовет создавший окно код
                     return;
                 }
             }
@@ -190,7 +190,7 @@ namespace TelraNor
 
         private bool VpnProfileExists()
         {
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
@@ -209,7 +209,7 @@ namespace TelraNor
 
         private async Task RunPowerShell(string command)
         {
-            var process = new Process
+            using var process = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
