@@ -1,6 +1,3 @@
-using System;
-using System.Globalization;
-using System.Threading;
 using System.Windows;
 
 namespace TelraNor
@@ -14,18 +11,7 @@ namespace TelraNor
             // Применяем сохранённый язык до открытия первого окна
             string cultureCode = TelraNor.Properties.Settings.Default.AppCulture;
             if (!string.IsNullOrEmpty(cultureCode))
-            {
-                var culture = new CultureInfo(cultureCode);
-                Thread.CurrentThread.CurrentCulture = culture;
-                Thread.CurrentThread.CurrentUICulture = culture;
-
-                Resources.MergedDictionaries.Clear();
-                Resources.MergedDictionaries.Add(
-                    new ResourceDictionary
-                    {
-                        Source = new Uri($"Resources/StringResources.{cultureCode}.xaml", UriKind.Relative)
-                    });
-            }
+                LanguagesWindow.ApplyLanguage(cultureCode);
         }
     }
 }

@@ -86,7 +86,7 @@ namespace TelraNor
         }
 
         // Метод для применения выбранного языка
-        private void ApplyLanguage(string cultureCode)
+        internal static void ApplyLanguage(string cultureCode)
         {
             var culture = new CultureInfo(cultureCode);
 
