@@ -184,7 +184,7 @@ namespace TelraNor
 
         private async Task CreateVpnProfile()
         {
-            string command = "Add-VpnConnection -Name \"DorleZa\" -ServerAddress \"203.0.113.10\" -TunnelType L2tp -L2tpPsk \"YOUR_L2TP_PSK\" -AuthenticationMethod Pap -Force -RememberCredential";
+            string command = $"Add-VpnConnection -Name \"{VpnName}\" -ServerAddress \"{VpnServer}\" -TunnelType L2tp -L2tpPsk \"YOUR_L2TP_PSK\" -AuthenticationMethod Pap -Force -RememberCredential";
             await RunPowerShell(command);
         }
 
@@ -195,7 +195,7 @@ namespace TelraNor
                 StartInfo = new ProcessStartInfo
                 {
                     FileName = "powershell.exe",
-                    Arguments = "-Command \"Get-VpnConnection -Name 'DorleZa'\"",
+                    Arguments = $"-Command \"Get-VpnConnection -Name '{VpnName}'\"",
                     RedirectStandardOutput = true,
                     UseShellExecute = false,
                     CreateNoWindow = true
