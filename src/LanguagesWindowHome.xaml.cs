@@ -21,14 +21,14 @@ namespace TelraNor
         // Обработчик для кнопки "Назад"
         private void BackButton_Click(object sender, RoutedEventArgs e)
         {
-            HomeView main = new HomeView(_username)
+            HomeView home = new HomeView(_username)
             {
                 Top = this.Top,
                 Left = this.Left,
                 WindowStartupLocation = WindowStartupLocation.Manual
             };
 
-            main.Show();
+            home.Show();
             this.Close();
         }
 
