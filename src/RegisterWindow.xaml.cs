@@ -106,7 +106,7 @@ namespace TelraNor
                         ShowCustomMessage(Application.Current.TryFindResource("RegSuc") as string ?? "Регистрация прошла успешно");
 
                         UsernameTextBox.Text = string.Empty;
-                    RegButtonText.Text = Application.Current.TryFindResource("Registering") as string ?? "Зарегистрироваться"; ;
+                    RegButtonText.Text = Application.Current.TryFindResource("Registering") as string ?? "Зарегистрироваться";
                     RegisterButton.IsEnabled = PolicyCheckbox.IsChecked == false;
 
                 }
